@@ -64,14 +64,14 @@ public class Host
         var card = new GameObject(name) { tag = tag };
         var script = card.AddComponent<T>();
         Set(script, "cardDataBase", cardDataBase);
-        foreach (var name in new[] { "CardCost", "CardName", "CardText", "CardStrength" })
-            Set(script, name, Child(name, card).AddComponent<TextMeshProUGUI>());
+        foreach (var text in new[] { "CardCost", "CardName", "CardText", "CardStrength" })
+            Set(script, text, Child(text, card).AddComponent<TextMeshProUGUI>());
         Set(script, "CardImage", Child("CardImage", card).AddComponent<Image>());
-        foreach (var name in new[] { "MovedImage", "CardFrame" })
+        foreach (var mark in new[] { "MovedImage", "CardFrame" })
         {
-            var image = Child(name, card);
+            var image = Child(mark, card);
             image.SetActive(false);
-            Set(script, name, image);
+            Set(script, mark, image);
         }
         return card;
     }
