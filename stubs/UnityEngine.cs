@@ -19,10 +19,10 @@ namespace UnityEngine
         /// <summary>Scene builders by name, as the build settings list the scene files.</summary>
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
 
-        public readonly List<GameObject> Objects = new List<GameObject>();
-        public int Frame;
+        internal readonly List<GameObject> Objects = new List<GameObject>();
+        internal int Frame;
         /// <summary>Network events, delivered at the start of each frame.</summary>
-        public event Action Events;
+        internal event Action Events;
         internal int Button = -1;
         internal GameObject Clicked;
         internal int NextId;

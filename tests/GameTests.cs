@@ -122,10 +122,13 @@ public class GameTests : Players
     public void AttackPlaysTheSameBattleOnBothScreens()
     {
         Battlefield(Cards(Turtle), Cards(Soldier));
+        EndTurn(1);
+        Play(2, Hand(2)[0]);
+        EndTurn(2);
         Click(1, Field(1)[0]);
         Click(1, Enemies(1)[0]);
-        Assert.Empty(Enemies(1));
-        Assert.Empty(Field(2));
+        Assert.Equal((0, -245f), (Enemies(1).Single().CardNum, Enemies(1).Single().transform.anchoredPosition.x));
+        Assert.Equal((0, -245f), (Field(2).Single().CardNum, Field(2).Single().transform.anchoredPosition.x));
         Assert.Equal(("1000", "1000"), (Strength(Field(1)[0]), Strength(Enemies(2)[0])));
         Assert.True(Field(1)[0].MovedImage.activeSelf);
         Assert.True(Enemies(2)[0].MovedImage.activeSelf);
