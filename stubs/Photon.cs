@@ -34,9 +34,12 @@ namespace Photon.Realtime
         public int MaxPlayers;
     }
 
-    public class Room : RoomInfo
+    public class Room
     {
         internal readonly List<Pun.Client> Players = new List<Pun.Client>();
+        internal string Name;
+        internal int MaxPlayers;
+        public int PlayerCount => Players.Count;
 
         /// <summary>What the lobby is told of this room now.</summary>
         internal RoomInfo Info() => new RoomInfo { Name = Name, PlayerCount = PlayerCount, MaxPlayers = MaxPlayers, RemovedFromList = PlayerCount == 0 };
@@ -187,14 +190,14 @@ namespace Photon.Pun
             return true;
         }
 
-        /// <summary>Joins the room if it is open and not full, else creates it; a full room fails.</summary>
+        /// <summary>Joins the room if it is not full, else creates it; a full room fails.</summary>
         public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
         {
             var client = Client;
             if (client.State != State.Master && client.State != State.Lobby) return false;
             client.LeaveLobby();
             client.State = State.Master;
-            if (Server.Rooms.TryGetValue(roomName, out var room) && (!room.IsOpen || room.PlayerCount >= room.MaxPlayers))
+            if (Server.Rooms.TryGetValue(roomName, out var room) && room.PlayerCount >= room.MaxPlayers)
             {
                 client.Send(t => t.OnJoinRoomFailed(32765, "Game full"));
                 return true;
@@ -202,7 +205,6 @@ namespace Photon.Pun
             if (room == null) Server.Rooms[roomName] = room = new Room { Name = roomName, MaxPlayers = roomOptions.MaxPlayers };
             foreach (var other in room.Players) other.Send(t => t.OnPlayerEnteredRoom(new Player()));
             room.Players.Add(client);
-            room.PlayerCount = room.Players.Count;
             client.Room = room;
             client.State = State.Room;
             client.Send(t => t.OnJoinedRoom());
@@ -220,7 +222,6 @@ namespace Photon.Pun
             if (room != null)
             {
                 room.Players.Remove(client);
-                room.PlayerCount = room.Players.Count;
                 foreach (var other in room.Players) other.Send(t => t.OnPlayerLeftRoom(new Player()));
                 if (room.PlayerCount == 0) Server.Rooms.Remove(room.Name);
                 Server.Listed(room);
