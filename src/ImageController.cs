@@ -20,7 +20,7 @@ public class ImageController : MonoBehaviour, IDragHandler,IBeginDragHandler
     public void OnBeginDrag(PointerEventData eventData)
     {
         Vector2 localPoint;
-        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out localPoint))
+        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform.parent as RectTransform, eventData.position, eventData.pressEventCamera, out localPoint))
         {
             // Keeps the grab point under the pointer instead of snapping to its centre.
             offset = rectTransform.anchoredPosition - localPoint;
@@ -30,7 +30,7 @@ public class ImageController : MonoBehaviour, IDragHandler,IBeginDragHandler
     public void OnDrag(PointerEventData eventData)
     {
         Vector2 localPoint;
-        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out localPoint))
+        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform.parent as RectTransform, eventData.position, eventData.pressEventCamera, out localPoint))
         {
             targetPosition = localPoint + offset;
         }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Photon.Pun;
 using Photon.Realtime;
+using UnityEngine.SceneManagement;
 
 public class NetWork : MonoBehaviourPunCallbacks
 {
@@ -37,7 +38,8 @@ public class NetWork : MonoBehaviourPunCallbacks
 
     public override void OnJoinRoomFailed(short returnCode, string message)//ルームに入れなかったとき
     {
-        PhotonNetwork.ConnectUsingSettings();
+        PhotonNetwork.Disconnect();
+        SceneManager.LoadScene("Title");
     }
 
 

@@ -50,6 +50,8 @@ public class LobbyTests : Players
         Assert.Null(PhotonNetwork.CurrentRoom);
         Assert.Empty(Hand(3));
         Assert.Equal((3, 4), (Hand(first).Length, Hand(second).Length));
+        Click(3, "JoinButton");
+        Assert.Equal("Room0 使用中", RoomTexts(3)[0]);
     }
 
     [Fact]

@@ -28,6 +28,9 @@ public class PartTests
         image.OnDrag(new PointerEventData { position = new Vector2(80, 30) });
         world.Step();
         Assert.Equal((40f, 0f), (image.transform.anchoredPosition.x, image.transform.anchoredPosition.y));
+        image.OnDrag(new PointerEventData { position = new Vector2(90, 40) });
+        world.Step();
+        Assert.Equal((50f, 10f), (image.transform.anchoredPosition.x, image.transform.anchoredPosition.y));
     }
 
     [Fact]
