@@ -44,8 +44,7 @@ public class CardScript : MonoBehaviour
         // Remembered so ClickCancel can restore the draw order after SetAsLastSibling raised the
         // card.
         currentIndex=transform.GetSiblingIndex();
-        GameObject thisobj = GameObject.Find("Canvas");
-        canvas = thisobj.GetComponent<Canvas>();
+        canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
 
         if(transform.parent== null){
             transform.SetParent(canvas.transform,false);
@@ -92,8 +91,7 @@ public class CardScript : MonoBehaviour
         CardImage.sprite = cardDataBase.Cards[id].Icon;
         // Hand slot spacing is 60 units from -135, e.g. Hand 3 gives x = 45.
         GetComponent<RectTransform>().anchoredPosition = new Vector3(-135 + 60*Hand,-150,0);
-        RectTransform rect = GetComponent<RectTransform>();
-        rect.SetParent(GameObject.Find("Hand").transform,false);
+        GetComponent<RectTransform>().SetParent(GameObject.Find("Hand").transform,false);
     }
 
     public void OnField(){

@@ -34,8 +34,7 @@ public class EnemyCard : MonoBehaviour
 
 
     void Start(){
-        GameObject thisobj = GameObject.Find("Canvas");
-        canvas = thisobj.GetComponent<Canvas>();
+        canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
 
         if(transform.parent== null){
             transform.SetParent(canvas.transform,false);

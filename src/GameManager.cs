@@ -57,8 +57,7 @@ public class GameManager : MonoBehaviour
     public void CreateCardBase(){
         // Does nothing when the deck is empty or the hand already holds nine cards.
         if(Deck.Count <= 0 || Hand >= 9)return;
-        GameObject InsCard = Instantiate(CardPrefab);
-        CardScript insCard = InsCard.GetComponent<CardScript>();
+        CardScript insCard = Instantiate(CardPrefab).GetComponent<CardScript>();
         // New card takes the next hand slot before the counter moves on.
         insCard.Hand = Hand;
         Hand++;
@@ -68,8 +67,7 @@ public class GameManager : MonoBehaviour
     }
 
     public void CreateEnemyCard(int id){
-        GameObject InsCard = Instantiate(EnemyCardPrefab);
-        EnemyCard insCard = InsCard.GetComponent<EnemyCard>();
+        EnemyCard insCard = Instantiate(EnemyCardPrefab).GetComponent<EnemyCard>();
         insCard.CardNum = EnemyFieldCard;
         EnemyFieldCard++;
         insCard.id = id;

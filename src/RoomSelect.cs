@@ -41,11 +41,10 @@ public class RoomSelect : MonoBehaviourPunCallbacks
     {
         for (int i = 0; i < 11; i++)
         {
-            GameObject button;
-            button = Instantiate(ButtonPrefab) as GameObject;
+            GameObject button = Instantiate(ButtonPrefab);
             canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
             button.transform.SetParent(canvas.transform, false);
-            button.GetComponent<RectTransform>().anchoredPosition = new Vector3(0, ((140 - 31 * i)), 0);
+            button.GetComponent<RectTransform>().anchoredPosition = new Vector3(0, 140 - 31 * i, 0);
             button.GetComponent<RoomButton>().ButtonId = i;
             text[i] = button.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
             text[i].text = "Room" + i.ToString() + " 空室";
@@ -111,11 +110,11 @@ public class RoomSelect : MonoBehaviourPunCallbacks
                 continue;
             if (!int.TryParse(roomInfo.Name.Substring(4), out j) || j < 0 || j >= 10)
                 continue;
-            if ((byte)roomInfo.PlayerCount == roomInfo.MaxPlayers)
+            if (roomInfo.PlayerCount == roomInfo.MaxPlayers)
                 text[j].text = "Room" + j.ToString() + " 使用中";
             else
                 text[j].text = "Room" + j.ToString() + "待機中";
-            Debug.Log("部屋名:" + roomInfo.Name + "人数：" + ((byte)roomInfo.PlayerCount).ToString() + "Max:" + roomInfo.MaxPlayers.ToString());
+            Debug.Log("部屋名:" + roomInfo.Name + "人数：" + roomInfo.PlayerCount.ToString() + "Max:" + roomInfo.MaxPlayers.ToString());
 
         }
     }
