@@ -135,8 +135,8 @@ public class CardScript : MonoBehaviour
             // Blocks input for the one-second reveal.
             gameManager.Iscoroutine = true;
             GameObject[] Cards = GameObject.FindGameObjectsWithTag("Card");
-            foreach (GameObject cards in Cards) {
-                cards.GetComponent<CardScript>().HandRePos(Hand);
+            foreach (GameObject card in Cards) {
+                card.GetComponent<CardScript>().HandRePos(Hand);
             }
             GetComponent<RectTransform>().anchoredPosition = new Vector3(0,50,0);
             transform.SetAsLastSibling();

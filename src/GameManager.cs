@@ -164,10 +164,10 @@ public class GameManager : MonoBehaviour
         else Enemy.GetComponent<EnemyCard>().Moved(true);
         // Attacker strength is saved first because Damage below can change it before the
         // counterattack.
-        int Buffer = MyCard.strength;
+        int MyStrength = MyCard.strength;
         // A DontCounter card that is attacking on this player's turn deals no counter damage.
         if(!(IsSkill(Enemy.GetComponent<EnemyCard>(),"DontCounter") && netManager.turn == 1))MyCard.Damage(Enemy.GetComponent<EnemyCard>().strength);
-        if(!(IsSkill(MyCard,"DontCounter") && netManager.turn == 0))Enemy.GetComponent<EnemyCard>().Damage(Buffer);
+        if(!(IsSkill(MyCard,"DontCounter") && netManager.turn == 0))Enemy.GetComponent<EnemyCard>().Damage(MyStrength);
     }
 
     /// <summary>
@@ -178,9 +178,9 @@ public class GameManager : MonoBehaviour
         foreach(GameObject card in Cards){
             if(card.GetComponent<CardScript>().CardNum ==  num){
                 GameObject[] EnemyCards = GameObject.FindGameObjectsWithTag("EnemyCard");
-                foreach(GameObject Enemycards in EnemyCards){
-                    if(Enemycards.GetComponent<EnemyCard>().CardNum ==  Enemynum){
-                        StartCoroutine(Battle(card.GetComponent<CardScript>(),Enemycards,true));
+                foreach(GameObject enemyCard in EnemyCards){
+                    if(enemyCard.GetComponent<EnemyCard>().CardNum ==  Enemynum){
+                        StartCoroutine(Battle(card.GetComponent<CardScript>(),enemyCard,true));
                         break;
                     }
                 }
@@ -285,12 +285,12 @@ public class GameManager : MonoBehaviour
             // Clears both fields and resets the slot counters and selections.
             if(skill[0] == "APOCALYPSE"){
                 GameObject[] EnemyCards = GameObject.FindGameObjectsWithTag("EnemyCard");
-                foreach(GameObject Enemycards in EnemyCards){
-                    Destroy(Enemycards);
+                foreach(GameObject enemyCard in EnemyCards){
+                    Destroy(enemyCard);
                 }
                 GameObject[] Cards = GameObject.FindGameObjectsWithTag("Card");
-                foreach(GameObject cards in Cards){
-                    if(cards.GetComponent<CardScript>().IsField)Destroy(cards);
+                foreach(GameObject card in Cards){
+                    if(card.GetComponent<CardScript>().IsField)Destroy(card);
                 }
                 SelectCard = null;
                 SelectEnemy = null;
@@ -310,16 +310,16 @@ public class GameManager : MonoBehaviour
 
      private IEnumerator HQDamage(int Damage,int num){
         GameObject[] EnemyCards = GameObject.FindGameObjectsWithTag("EnemyCard");
-        foreach(GameObject Enemycards in EnemyCards){
+        foreach(GameObject enemyCard in EnemyCards){
             // Shows the attacking enemy card lunging; num is its slot.
-            if(Enemycards.GetComponent<EnemyCard>().CardNum ==  num){
-                Enemycards.GetComponent<RectTransform>().anchoredPosition = new Vector3(-245 + 110*Enemycards.GetComponent<EnemyCard>().CardNum,130,0);
+            if(enemyCard.GetComponent<EnemyCard>().CardNum ==  num){
+                enemyCard.GetComponent<RectTransform>().anchoredPosition = new Vector3(-245 + 110*enemyCard.GetComponent<EnemyCard>().CardNum,130,0);
                 Iscoroutine = true;
-                Skills(null,Enemycards.GetComponent<EnemyCard>());
+                Skills(null,enemyCard.GetComponent<EnemyCard>());
                 yield return new WaitForSeconds(0.5f);
                 Iscoroutine = false;
-                Enemycards.GetComponent<EnemyCard>().Moved(true);
-                Enemycards.GetComponent<RectTransform>().anchoredPosition = new Vector3(-245 + 110*Enemycards.GetComponent<EnemyCard>().CardNum,150,0);
+                enemyCard.GetComponent<EnemyCard>().Moved(true);
+                enemyCard.GetComponent<RectTransform>().anchoredPosition = new Vector3(-245 + 110*enemyCard.GetComponent<EnemyCard>().CardNum,150,0);
             }
         }
         HPvalue -= Damage;

@@ -12,13 +12,13 @@ namespace Photon.Chat.Demo
 
         public void Update()
         {
-            bool appIdIsSet = false;
+            bool appIdIsMissing = false;
             string description = string.Empty;
 
             // can't use Chat yet, when no Appid is set.
-            appIdIsSet = string.IsNullOrEmpty(Photon.Pun.PhotonNetwork.PhotonServerSettings.AppSettings.AppIdChat);
+            appIdIsMissing = string.IsNullOrEmpty(Photon.Pun.PhotonNetwork.PhotonServerSettings.AppSettings.AppIdChat);
 
-            if (appIdIsSet)
+            if (appIdIsMissing)
             {
                 description = "<Color=Red>WARNING:</Color>\nPlease setup a Chat AppId in the PhotonServerSettings file.";
             }
